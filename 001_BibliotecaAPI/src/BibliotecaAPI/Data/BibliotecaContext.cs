@@ -1,0 +1,12 @@
+using Microsoft.EntityFrameworkCore;
+using BibliotecaAPI.Models;
+
+namespace BibliotecaAPI.Data
+{
+    public class BibliotecaContext : DbContext
+    {
+        public DbSet<Libro> Libros { get; set; }
+        public DbSet<Usuario> Usuarios { get; set; }
+        public DbSet<Prestamo> Prestamos { get; set; }
+    }
+}
