@@ -17,20 +17,20 @@ namespace BibliotecaAPI.Controllers
 {
     // 1. Verificar cuántos préstamos activos tiene este usuario
     var prestamosActivos = await _context.Prestamos
-        .Where(p => p.IdUsuario == prestamo.IdUsuario && p.Devuelto == false)
+        .Where(p => p.Id_Usuario == prestamo.Id_Usuario && p.Devuelto == false)
         .CountAsync();
 
     if (prestamosActivos >= 3)
         return BadRequest("El usuario ya tiene 3 préstamos activos. Debe devolver al menos uno antes de realizar un nuevo préstamo.");
 
     // 2. Verificar disponibilidad del libro
-    var libro = await _context.Libros.FindAsync(prestamo.IdLibro);
-    if (libro == null || libro.CopiasDisponibles <= 0) 
+    var libro = await _context.Libros.FindAsync(prestamo.Id_Libro);
+    if (libro == null || libro.Copias_Disponibles <= 0) 
         return BadRequest("Libro no disponible.");
 
     // 3. Proceder con el préstamo
-    libro.CopiasDisponibles--;
-    prestamo.FechaPrestamo = DateTime.Now;
+    libro.Copias_Disponibles--;
+    prestamo.Fecha_Prestamo = DateTime.Now;
     prestamo.Devuelto = false;
     _context.Prestamos.Add(prestamo);
     
@@ -41,12 +41,12 @@ namespace BibliotecaAPI.Controllers
         [HttpPut("devolver/{id}")]
         public async Task<IActionResult> RegistrarDevolucion(int id)
         {
-            var prestamo = await _context.Prestamos.Include(p => p.Libro).FirstOrDefaultAsync(p => p.IdPrestamo == id);
+            var prestamo = await _context.Prestamos.Include(p => p.Libro).FirstOrDefaultAsync(p => p.Id_Prestamo == id);
             if (prestamo == null) return NotFound();
             if (prestamo.Devuelto) return BadRequest("Este préstamo ya fue devuelto.");
 
             prestamo.Devuelto = true;
-            prestamo.Libro.CopiasDisponibles++;
+            prestamo.Libro.Copias_Disponibles++;
             await _context.SaveChangesAsync();
             return Ok("Devolución registrada con éxito.");
         }
@@ -71,7 +71,7 @@ public async Task<ActionResult<IEnumerable<Prestamo>>> GetVencidos()
     var vencidos = await _context.Prestamos
         .Include(p => p.Libro)
         .Include(p => p.Usuario)
-        .Where(p => p.Devuelto == false && (hoy - p.FechaPrestamo).TotalDays > limitePrestamo)
+        .Where(p => p.Devuelto == false && (hoy - p.Fecha_Prestamo).TotalDays > limitePrestamo)
         .ToListAsync();
     return vencidos;
 }
@@ -81,7 +81,7 @@ public async Task<ActionResult<IEnumerable<Prestamo>>> GetHistorialUsuario(int u
 {
     var historial = await _context.Prestamos
         .Include(p => p.Libro)
-        .Where(p => p.IdUsuario == usuarioId) // Usa la propiedad de tu clase Prestamo
+        .Where(p => p.Id_Usuario == usuarioId) // Usa la propiedad de tu clase Prestamo
         .ToListAsync();
 
     return historial;

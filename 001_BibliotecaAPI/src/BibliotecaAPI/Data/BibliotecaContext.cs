@@ -8,5 +8,10 @@ namespace BibliotecaAPI.Data
         public DbSet<Libro> Libros { get; set; }
         public DbSet<Usuario> Usuarios { get; set; }
         public DbSet<Prestamo> Prestamos { get; set; }
+
+        protected override void OnConfiguring(DbContextOptionsBuilder optionsBuilder)
+        {
+            optionsBuilder.UseSqlite("Data Source=biblioteca.db");
+        }
     }
 }

@@ -16,5 +16,8 @@ namespace BibliotecaAPI.Models
 
         public DateTime Fecha_Prestamo { get; set; }
         public bool Devuelto { get; set; }
+
+        public Libro Libro { get; set; }
+        public Usuario Usuario { get; set; }
     }
 }

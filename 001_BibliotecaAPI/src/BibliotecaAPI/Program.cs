@@ -1,0 +1,18 @@
+using BibliotecaAPI.Data;
+
+var builder = WebApplication.CreateBuilder(args);
+
+builder.Services.AddDbContext<BibliotecaContext>();
+builder.Services.AddControllers();
+
+var app = builder.Build();
+
+// Crear el esquema de la base de datos si no existe
+using (var context = new BibliotecaContext())
+{
+    context.Database.EnsureCreated();
+}
+
+app.MapControllers();
+
+app.Run();
