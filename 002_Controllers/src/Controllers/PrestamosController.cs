@@ -71,7 +71,7 @@ public async Task<ActionResult<IEnumerable<Prestamo>>> GetVencidos()
     var vencidos = await _context.Prestamos
         .Include(p => p.Libro)
         .Include(p => p.Usuario)
-        .Where(p => p.Devuelto == false && (hoy - p.Fecha_Prestamo).TotalDays > limitePrestamo)
+        .Where(p => p.Devuelto == false && p.Fecha_Prestamo < hoy.AddDays(-limitePrestamo))
         .ToListAsync();
     return vencidos;
 }
