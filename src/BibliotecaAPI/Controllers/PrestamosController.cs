@@ -81,7 +81,7 @@ public async Task<ActionResult<IEnumerable<Prestamo>>> GetHistorialUsuario(int u
 {
     var historial = await _context.Prestamos
         .Include(p => p.Libro)
-        .Where(p => p.Id_Usuario == usuarioId) // Usa la propiedad de tu clase Prestamo
+        .Where(p => p.Id_Usuario == usuarioId)
         .ToListAsync();
 
     return historial;
